@@ -11,7 +11,6 @@ using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Kitchen;
 using Resto.Front.Api.Data.Organization;
 using Resto.Front.Api.Data.Orders;
-using Resto.Front.Api.UI;
 using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -333,7 +332,7 @@ namespace Plugin.AutoClosing.App.Handlers
                         return;
                     }
 
-                    PluginContext.Logger.InfoFormat("Заказ {0} помечен  на автозакрытие так как заказ в готовке.",
+                    PluginContext.Logger.InfoFormat("Заказ {0} помечен  на автозакрытие так как заказ доставлен.",
                         deliveryOrder.Number);
                     deliveryOrder.MarkAsAutoClosing();
                 }

@@ -1,0 +1,8 @@
+namespace Plugin.AutoClosing.App.Models.Enums
+{
+    public enum ClosedTypeEnum
+    {
+        DeliveryStatus,
+        OrderStatus
+    }
+}

@@ -1,0 +1,9 @@
+namespace Plugin.AutoClosing.App.Models.Enums
+{
+    public enum DeliveryPickUpEnum
+    {
+        New,
+        CookingStarted,
+        CookingCompleted
+    }
+}
