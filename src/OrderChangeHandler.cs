@@ -6,22 +6,14 @@ using Plugin.AutoClosing.App.Models.Enums;
 using Newtonsoft.Json.Linq;
 using Plugin.AutoClosing.App.Extensions.Order;
 using Resto.Front.Api.Data.Brd;
-using Plugin.AutoClosing.App.Extensions.Order;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Kitchen;
 using Resto.Front.Api.Data.Organization;
 using Resto.Front.Api.Data.Orders;
-using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 
 using LazyCache;
-
-using Plugin.AutoClosing.App.Extensions;
-
-using Resto.Front.Api.Data.Common;
-using Resto.Front.Api.Data.Kitchen;
-using Resto.Front.Api.Data.Orders;
 
 namespace Plugin.AutoClosing.App.Handlers
 {
